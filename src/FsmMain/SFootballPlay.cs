@@ -1,3 +1,4 @@
+using org.ElvoMex.Core;
 using org.ElvoMex.Core.Utils;
 using RocketFootball.InternalFootball;
 using System;

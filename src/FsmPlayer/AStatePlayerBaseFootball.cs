@@ -3,7 +3,6 @@ using System.Linq;
 using Google.Protobuf;
 using RocketFootball.Common;
 using RocketFootball.Data;
-using RocketFootball.EnumData;
 using RocketFootball.InternalFootball;
 using SolreTec.Common.Device;
 using SolreTec.Common.Internal.Client;

@@ -3,12 +3,10 @@ using SolreTec.Common.Tools.Directories.TransData;
 using RocketFootball.Data;
 using RocketFootball.FsmPlayer;
 
-using RocketFootball.Module;
 using org.ElvoMex.Core;
 using org.ElvoMex.Core.FiniteStateMachine;
 using org.ElvoMex.Tools.Factories;
 using UnityEngine;
-using RocketFootball.Module.Notifications.Model;
 using SolreTec.SingleGameCommon.ProgressBar;
 using SolreTec.SingleGameCommon.SoundPlayer;
 using org.ElvoMex.Core.Utils;

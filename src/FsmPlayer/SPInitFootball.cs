@@ -1,5 +1,4 @@
 using RocketFootball.Data;
-using RocketFootball.Module.Notifications.Model;
 using ZalmeNo.Internal.Proto.CubeGames;
 using org.ElvoMex.Core;
 using org.ElvoMex.Core.FiniteStateMachine;

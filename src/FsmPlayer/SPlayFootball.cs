@@ -1,7 +1,6 @@
 using SolreTec.Common.Device;
 using RocketFootball.Data;
 using RocketFootball.FsmPlayer;
-using RocketFootball.Module.Notifications.Model;
 using RocketFootball.UI.Player;
 using SolreTec.Common.Application;
 using SolreTec.Common.GameComponents.Timer;

@@ -1,0 +1,12 @@
+namespace RocketFootball.Data
+{
+	public enum EFootballPlayerStateType
+	{
+		Empty,
+		Ready,
+		WaitPlay,
+		Play,
+		Win,
+		Lose
+	}
+}
