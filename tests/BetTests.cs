@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using RocketFootball.Data;
 using SolreTec.Common.Device;
 using ZalmeNo.Internal.Proto.QuadaNia;
 using Xunit;
@@ -104,10 +106,12 @@ namespace RocketFootball.Tests
             var game = new Game();
             game.Ready();
             game.Tap(1);
-            game.Tap(1, seconds: 0f);
+            var statuses = new List<EFootballPlayerStateType>();
+            Game.Model.EventManager.Add("P1Status", (Action<EFootballPlayerStateType>)statuses.Add);
+            game.Reconnect();
             game.Server.Update(10f);
-            game.Frames(0.3f);
-            Assert.Equal("Play", Game.Seat(1));
+            game.Tap(1, server: false);
+            Assert.Equal(EFootballPlayerStateType.Play, statuses[0]);
             Assert.Equal(990, Game.Balance(1));
         }
 

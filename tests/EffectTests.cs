@@ -12,6 +12,8 @@ namespace RocketFootball.Tests
         {
             var game = new Game();
             game.Ready();
+            game.Until(() => Game.State.Value >= 170);
+            Assert.InRange(game.ScaleEffect.localScale.x, 1.1f, 1.2f);
             game.Until(() => Game.State.TrickTime > 0f);
             game.Frames(0.1f);
             Assert.InRange(game.MainCamera.fieldOfView, 47.3f, 47.6f);
