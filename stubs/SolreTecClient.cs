@@ -36,11 +36,6 @@ namespace SolreTec.Common.Internal.Client
         // The server answers on the next run of the main thread's queue, as a reply over the network would come later.
         public IObservable<PClientResponse> Request(PClientRequest request) => Observable.Create<PClientResponse>(o =>
         {
-            if (!Connected)
-            {
-                o.OnError(new DisconnectException());
-                return null;
-            }
             MainThreadDispatcher.Post(() =>
             {
                 if (!Connected)
