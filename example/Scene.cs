@@ -75,11 +75,12 @@ namespace RocketFootball.Example
             ManContainer = Child(drops.transform, "ManContainer").transform;
             ManPlayerContainer = Child(drops.transform, "ManPlayerContainer").transform;
             var playerSkin = linearPlayerSkin
-                ? Set(PlayerSkin<FootballDropLinearPlayer>(prefabs.transform), ("_flyPosCurve", LinearCurve()))
+                ? PlayerSkin<FootballDropLinearPlayer>(prefabs.transform)
                 : PlayerSkin<FootballDropPlayer>(prefabs.transform);
             if (playerSkin is FootballDropLinearPlayer linear)
             {
-                Set(linear, ("_scaleOnStartAnim", Add<AxScriptableAnimChangeable>(linear.transform, "ScaleOnStart")));
+                Set(linear, ("_flyPosCurve", LinearCurve()),
+                    ("_scaleOnStartAnim", Add<AxScriptableAnimChangeable>(linear.transform, "ScaleOnStart")));
             }
             Set(drops.AddComponent<FootballDropSystem>(),
                 ("_3dCamera", Add<Camera>(drops.transform, "3dCamera")),
