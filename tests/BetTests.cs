@@ -130,7 +130,7 @@ namespace RocketFootball.Tests
         [Fact]
         public void IdleSeatWithTooLittleBalanceFallsBackToTheDefaultBet()
         {
-            var game = new Game(seats: 1, balance: 5);
+            var game = new Game(balance: 5);
             game.Ready();
             game.Frames(0.2f);
             Assert.Equal(20, Game.Bet(1));

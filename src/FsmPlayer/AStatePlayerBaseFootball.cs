@@ -54,8 +54,8 @@ namespace RocketFootball.FsmPlayer
         /// </summary>
         protected bool BetDegradationBlock
         {
-            get => Model.GetBool("BetDegradationBlock", false);
-            set => Model.Set("BetDegradationBlock", value);
+            get => Model.GetBool(Field("BetDegradationBlock"), false);
+            set => Model.Set(Field("BetDegradationBlock"), value);
         }
 
 
