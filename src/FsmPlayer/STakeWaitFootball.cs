@@ -144,16 +144,13 @@ namespace RocketFootball.FsmPlayer
                                 case PFootballStatus.WrongBetState:
                                     if (_path == null || !_path.IsPlaying)
                                     {
-                                        if (_path == null)
-                                        {
-                                            _path = CPath.Create()
-                                                .Wait(5f)
-                                                .Action(() =>
-                                                {
-                                                    OnDisconnect();
-                                                    Parent.Change(ReturnStateAfterTake());
-                                                });
-                                        }
+                                        _path = CPath.Create()
+                                            .Wait(5f)
+                                            .Action(() =>
+                                            {
+                                                OnDisconnect();
+                                                Parent.Change(ReturnStateAfterTake());
+                                            });
                                     }
                                     CheckFootballBet();
                                     break;
