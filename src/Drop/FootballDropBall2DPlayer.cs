@@ -31,9 +31,7 @@ namespace RocketFootball.Drop
 		public float MoveTime { get { return RocketFootball.Data.FootballCfg.TimeBallFly; } }
 		protected FootballDropBall2DPlayer()
 		{
-			AddStart(new System.Action[] {
-				StartThis
-			});
+			AddStart(StartThis);
 		}
 
 		private void StartThis()

@@ -54,9 +54,7 @@ namespace RocketFootball.Drop
 
 		public FootballDropSystem()
 		{
-			AddAwake(new System.Action[] {
-				AwakeThis
-			});
+			AddAwake(AwakeThis);
 
 		}
 
