@@ -1,3 +1,4 @@
+using RocketFootball.Data;
 using RocketFootball.Tools;
 using UnityEngine;
 
@@ -52,7 +53,7 @@ namespace RocketFootball.Effects
             if (_lastCameraAspect <= 0f) 
                 _lastCameraAspect = _camera.aspect;
 
-            if (_lastCameraAspect > 1.3f)
+            if (_lastCameraAspect > FootballCfg.CameraFOVChangeAspect)
             {
                 return Mathf.Clamp01(Mathf.InverseLerp(_defaultHorizontalFOV, _effectHorizontalFOV,
                                                         _fovAdjustment.NeedFieldOfView));
@@ -69,7 +70,7 @@ namespace RocketFootball.Effects
             _lastCameraAspect = _camera.aspect;
             _lastEffectValue = value;
 
-            if (_lastCameraAspect > 1.3f)
+            if (_lastCameraAspect > FootballCfg.CameraFOVChangeAspect)
             {
                 _needFieldOfView = Mathf.Lerp(_defaultHorizontalFOV, _effectHorizontalFOV, value);
             }
