@@ -15,7 +15,7 @@ namespace RocketFootball.Data
 			return 0.5f;
 		}
 
-		public static float GetTimeCounterFromValue(float rate)
+		public static float GetTimeCounterFromValue(float value)
 		{
 			return 0.5f;
 		}

@@ -30,7 +30,7 @@ namespace RocketFootball.Drop
 		private const float HIDE_BALL_TIME = 0.8f;
 
 		private const float BALL_START_SCALE = 0.4f;
-		private const float BALL_FINALL_SCALE = 0.55f;
+		private const float BALL_FINAL_SCALE = 0.55f;
 
 		private const float SCALE_BALL_TIME_ON_END = 0.3f;
 
@@ -122,7 +122,7 @@ namespace RocketFootball.Drop
 					}
 					transform.SetParent(ballAnchor, true);
 				}), SCALE_BALL_TIME, 1, 0, (f) => {
-					var scale = Mathf.Lerp(BALL_FINALL_SCALE, 1, f);
+					var scale = Mathf.Lerp(BALL_FINAL_SCALE, 1, f);
 					_scaledObj.localScale = new Vector3(scale, scale, scale);
 					transform.position = Vector3.Lerp(ballAnchorPos, anchorPos, f);
 				}).Action(() => {

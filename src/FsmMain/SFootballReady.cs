@@ -18,7 +18,7 @@ namespace RocketFootball.FsmMain
         public SFootballReady()
         {
             AddEnter(Enter);
-            AddEnter(RefreshBestList);
+            AddEnter(RefreshBetList);
             AddEnter(OnStateChanged);
             Bind("OnStateChanged", OnStateChanged);
         }
@@ -30,7 +30,7 @@ namespace RocketFootball.FsmMain
             Settings.Invoke("OnResetFlying");
         }
 
-        public void RefreshBestList()
+        public void RefreshBetList()
         {
             Log.Debug("Refresh info ...");
             FootballGameClient.Instance.Request(new ZalmeNo.Internal.Proto.QuadaNia.PFootballGameRequest
