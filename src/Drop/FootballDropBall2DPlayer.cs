@@ -28,7 +28,7 @@ namespace RocketFootball.Drop
 		private const float SCALE_BALL_TIME = 0.6f;
 		private const float HIDE_BALL_TIME = 0.8f;
 
-		public float MoveTime { get { return RocketFootball.Data.FootballCfg.TimeBallFly; } }
+		public float MoveTime { get { return FootballCfg.TimeBallFly; } }
 		protected FootballDropBall2DPlayer()
 		{
 			AddStart(StartThis);
@@ -66,7 +66,7 @@ namespace RocketFootball.Drop
 			}
 			BezierMove(0, bezierPoint, anchorPos, currentPos);
 
-			var ballAnchor = org.ElvoMex.Core.Settings.Model.Get<Transform>($"P{_playerIndex}BallAnchor", null);
+			var ballAnchor = Settings.Model.Get<Transform>($"P{_playerIndex}BallAnchor", null);
 			var wasRingShowed = false;
 
 			Path = EasingPath.EasingLinear(CPath.Create()

@@ -35,7 +35,7 @@ namespace RocketFootball.Drop
 		private const float SCALE_BALL_TIME_ON_END = 0.3f;
 
 
-		public float MoveTime { get { return RocketFootball.Data.FootballCfg.TimeBallFly; } }
+		public float MoveTime { get { return FootballCfg.TimeBallFly; } }
 
 		protected override void BindOnStart()
 		{
@@ -78,7 +78,7 @@ namespace RocketFootball.Drop
 			BezierMove(0, bezierPoint, anchorPos, currentPos);
 			_scaledObj.localScale = new Vector3(BALL_START_SCALE, BALL_START_SCALE, BALL_START_SCALE);
 
-			var ballAnchor = org.ElvoMex.Core.Settings.Model.Get<Transform>($"P{_playerIndex}BallAnchor", null);
+			var ballAnchor = Settings.Model.Get<Transform>($"P{_playerIndex}BallAnchor", null);
 			var wasRingShowed = false;
 
 			Path = EasingPath.EasingLinear(CPath.Create()

@@ -76,7 +76,7 @@ namespace RocketFootball.Drop
 
 		private void OnManDropPlayer(ulong value, string takeName, string cur, APlayerDevice device)
 		{
-			var anchor = org.ElvoMex.Core.Settings.Model.Get<Transform>($"P{device.PlayerIndex}Anchor", null);
+			var anchor = Settings.Model.Get<Transform>($"P{device.PlayerIndex}Anchor", null);
 
 			if (!anchor) {
 				return;
@@ -145,7 +145,7 @@ namespace RocketFootball.Drop
 
 		private void OnBallDrop(APlayerDevice device)
 		{
-			var anchor = org.ElvoMex.Core.Settings.Model.Get<Transform>($"P{device.PlayerIndex}Anchor", null);
+			var anchor = Settings.Model.Get<Transform>($"P{device.PlayerIndex}Anchor", null);
 			if (!anchor) {
 				return;
 			}

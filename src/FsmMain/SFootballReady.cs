@@ -33,12 +33,12 @@ namespace RocketFootball.FsmMain
         public void RefreshBetList()
         {
             Log.Debug("Refresh info ...");
-            FootballGameClient.Instance.Request(new ZalmeNo.Internal.Proto.QuadaNia.PFootballGameRequest
+            FootballGameClient.Instance.Request(new PFootballGameRequest
             {
                 Info = true
             })
                 .ObserveOnMainThread()
-                .Subscribe((ZalmeNo.Internal.Proto.QuadaNia.PClientResponse res) =>
+                .Subscribe((PClientResponse res) =>
                 {
                     Log.Debug($"<color=yellow>Response</color> {res}");
                     if (res.Football.Info != null)

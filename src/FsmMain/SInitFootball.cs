@@ -17,7 +17,7 @@ namespace RocketFootball.FsmMain
 
         public override void RequestGameInfo()
         {
-            var onInfo = FootballGameClient.Instance.Request(new ZalmeNo.Internal.Proto.QuadaNia.PFootballGameRequest
+            var onInfo = FootballGameClient.Instance.Request(new PFootballGameRequest
             {
                 Info = true
             });

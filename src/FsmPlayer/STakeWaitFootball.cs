@@ -89,7 +89,7 @@ namespace RocketFootball.FsmPlayer
             {
                 throw new Exception("TakeBet Error: [GameFootballClient is not connected]");
             }
-            org.ElvoMex.Core.Log.Info($"<color=blue>Start take bet</color> [{PlayerIndex}]... {FootballBet}, player balance=[{BalanceReal}]");
+            Log.Info($"<color=blue>Start take bet</color> [{PlayerIndex}]... {FootballBet}, player balance=[{BalanceReal}]");
             _requestTake = FootballGameClient.Instance.Request(new PFootballGameRequest
             {
                 Take = new PFootballBet
@@ -174,7 +174,7 @@ namespace RocketFootball.FsmPlayer
             var players = Settings.GlobalModel.Get("PlayersDevices", new System.Collections.Generic.List<SolreTec.Common.Device.APlayerDevice>());
             var device = players.FirstOrDefault(p => p.PlayerIndex == PlayerIndex);
 
-            org.ElvoMex.Core.Log.Info($"<color=green>confirm take bet</color> [{PlayerIndex}], bet kf [{bet.Kf}], player balance=[{BalanceReal}]");
+            Log.Info($"<color=green>confirm take bet</color> [{PlayerIndex}], bet kf [{bet.Kf}], player balance=[{BalanceReal}]");
             Model.EventManager.Invoke("OnLogAction", PlayerIndex, SolreTec.Common.GameComponents.Stats.BetStatus.Win, State.Id, bet, 1.35f);
             if (device == null)
             {
