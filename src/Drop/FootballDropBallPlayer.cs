@@ -142,7 +142,7 @@ namespace RocketFootball.Drop
 
 		protected void OnGameEvent(PGameEvent ev)
 		{
-			if (ev.Balance != null && (long)ev.Balance.Place == _playerIndex) {
+			if (ev.Balance != null && ev.Balance.Place == _playerIndex) {
 				HideBall();
 			}
 		}
