@@ -17,11 +17,10 @@ namespace RocketFootball.FsmMain
 
         public override void RequestGameInfo()
         {
-            var onInfo = FootballGameClient.Instance.Request(new PFootballGameRequest
+            FootballGameClient.Instance.Request(new PFootballGameRequest
             {
                 Info = true
-            });
-            onInfo
+            })
                 .Select((PClientResponse res) =>
                 {
                     if (res.Football.Info == null)
